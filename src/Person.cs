@@ -45,9 +45,8 @@ public class Person : MonoBehaviour
 		if (transform.position.x < WorldData.gSingleton.m_worldGenerator.m_worldLeft)
 		{
 			Vector3 p = transform.position;
-			// Wraps into the range by reflecting across the two edges; with left 0 and right 100,
-			// x -2 becomes 102, which the next step brings back to 2.
-			p.x = WorldData.gSingleton.m_worldGenerator.m_worldRight + WorldData.gSingleton.m_worldGenerator.m_worldLeft - p.x;
+			// With left 0 and right 100, x -2 becomes 98.
+			p.x = p.x - WorldData.gSingleton.m_worldGenerator.m_worldLeft + WorldData.gSingleton.m_worldGenerator.m_worldRight;
 			transform.position = p;
 		}
 		else if (transform.position.x > WorldData.gSingleton.m_worldGenerator.m_worldRight)

@@ -52,6 +52,8 @@ public class Room : MonoBehaviour
 	void Update()
 	{
 		
+		// A device that a guard zapped leaves the list once it is destroyed.
+		mDevices.RemoveAll(d => d == null);
 		Vector3 p = WorldData.gSingleton.m_player.transform.position;
 
 		float opac = m_baseOpacity;
