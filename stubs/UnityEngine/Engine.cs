@@ -105,11 +105,11 @@ namespace UnityEngine
 				return;
 			}
 			Component component = (Component)o;
-			bool ran = Runs(component) || component.m_dying;
+			bool inScene = component.m_dying || Runs(component);
 			component.m_destroyed = true;
 			component.m_gameObject.m_components.Remove(component);
 			s_components.Remove(component);
-			if (ran && component is MonoBehaviour) Invoke((MonoBehaviour)component, "OnDestroy");
+			if (inScene && component is MonoBehaviour) Invoke((MonoBehaviour)component, "OnDestroy");
 		}
 
 		// Found by name on the most derived class, private ones too.

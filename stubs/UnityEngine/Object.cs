@@ -95,7 +95,7 @@ namespace UnityEngine
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = (f.Attributes & FieldAttributes.NotSerialized) == 0 && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+					bool serialized = !f.IsDefined(typeof(NonSerializedAttribute), false) && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 					if (serialized) f.SetValue(target, Map(f.GetValue(source), map));
 				}
 			}
