@@ -109,8 +109,7 @@ public static class Program
 	static Player Player()
 	{
 		if (Application.loadedLevel != 1 || WorldData.gSingleton == null) return null;
-		Player p = WorldData.gSingleton.m_player;
-		return p == null ? null : p;
+		return WorldData.gSingleton.m_player;
 	}
 
 	public static string Status()

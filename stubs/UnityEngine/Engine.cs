@@ -20,8 +20,6 @@ namespace UnityEngine
 		/// <summary>Drops whatever runs, resets the clock and input, and builds the first scene.</summary>
 		public static void Boot(Action<int> buildScene, int level)
 		{
-			s_components.Clear();
-			s_doomed.Clear();
 			s_buildScene = buildScene;
 			Time.time = 0f;
 			Input.Reset();
