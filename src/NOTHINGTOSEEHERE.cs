@@ -16,6 +16,12 @@ public class NOTHINGTOSEEHERE : MonoBehaviour
 		m_webcamMaterial.mainTexture = m_webcamTexture;
 	}
 	
+	// Releases the webcam when the scene unloads.
+	void OnDestroy()
+	{
+		m_webcamTexture.Stop();
+	}
+
 	// Update is called once per frame
 	void Update()
 	{

@@ -255,9 +255,11 @@ public class Player : Person
 			watchers[i].CheckSurveillance();
 			m_surveillometer += watchers[i].m_surveillanceCoefficient;
 		}
-		// Average coverage as a percentage; this is undefined with no watchers, unlike the guarded
-		// paranoia average below.
-		m_surveillometer *= 100f / watchers.Count;
+		// Average coverage as a percentage; with no watchers it stays 0, like the paranoia average below.
+		if (watchers.Count > 0)
+		{
+			m_surveillometer *= 100f / watchers.Count;
+		}
 		m_surveillanceUI.SetValue(m_surveillometer);
 		int surLevel = m_surveillanceUI.GetIndicatorLevel();
 

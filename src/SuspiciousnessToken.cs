@@ -30,8 +30,12 @@ public class SuspiciousnessToken : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		// Scales with the square root of power, so the size shrinks as power fades.
+		// Scales with the square root of power, so the size shrinks as power fades; the copies follow.
 		transform.localScale = Vector3.one * Mathf.Sqrt(GetCurrentPower());
+		for (int i = 0; i < mFakes.Count; ++i)
+		{
+			mFakes[i].transform.localScale = transform.localScale;
+		}
 	}
 
 	public void Init(float power, float time)

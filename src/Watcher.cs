@@ -311,6 +311,8 @@ public class Watcher : Person
 
 
 		}
+		// The push-back is for this step only; the held input stays, so a stopping guard stays stopped.
+		m_newHInput = m_hInputState;
 		
 		
 		if(m_vDir != 0)

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Shared world settings. gSingleton is set in Start, so other scripts reading it during their own
-/// Start depend on script order.
+/// Shared world settings. gSingleton is set in Awake, so other scripts can read it in their Start.
 /// </summary>
 public class WorldData : MonoBehaviour
 {
@@ -16,7 +15,7 @@ public class WorldData : MonoBehaviour
 	
 	// Use this for initialization
 
-	void Start ()
+	void Awake ()
 	{
 		gSingleton = this;
 	}

@@ -74,6 +74,10 @@ public class GameTests
 	[Fact]
 	public void WorldIsBuiltOfJoinedRooms()
 	{
+		// The scene's WorldData is the singleton before any Start runs, whatever their order.
+		Program.Out = TextWriter.Null;
+		Program.Boot(1);
+		Assert.Same(UnityEngine.Object.FindObjectsOfType<WorldData>()[0], WorldData.gSingleton);
 		StartGame();
 		List<Room> ground = Floors[0];
 		Assert.Equal(0f, ground[0].m_minX);
@@ -189,6 +193,14 @@ public class GameTests
 		Program.Command("wait 110");
 		Assert.Same(room, RoomOf(guard));
 		Assert.Equal(0f, guard.m_surveillanceCoefficient);
+
+		// A wandering guard that lets go of its direction stops and does not turn back.
+		Scenes.Set(guard, "m_timeUntilRewander", 9999f);
+		Scenes.Set(guard, "m_currentGear", 1);
+		Scenes.Set(guard, "m_hInputState", 1);
+		Scenes.Set(guard, "m_newHInput", 0);
+		Program.Command("wait 60");
+		Assert.Equal(0, Get<int>(guard, "m_currentGear"));
 	}
 
 	[Fact]

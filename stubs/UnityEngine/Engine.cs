@@ -60,6 +60,18 @@ namespace UnityEngine
 			s_nextLevel = -1;
 			Application.loadedLevel = level;
 			s_buildScene(level);
+			Awake(s_components.ToArray());
+		}
+
+		/// <summary>Awake runs as objects come into the scene: a loaded scene's before any Start, a
+		/// clone's within Instantiate.</summary>
+		internal static void Awake(IEnumerable<object> parts)
+		{
+			foreach (object part in parts)
+			{
+				MonoBehaviour b = part as MonoBehaviour;
+				if (b != null && Runs(b)) Invoke(b, "Awake");
+			}
 		}
 
 		internal static bool Runs(Component c)

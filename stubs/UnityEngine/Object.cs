@@ -63,6 +63,7 @@ namespace UnityEngine
 			}
 			clone.transform.position = position;
 			clone.transform.rotation = rotation;
+			Engine.Awake(new List<object>(map.Values));
 			return clone;
 		}
 
