@@ -63,7 +63,7 @@ namespace UnityEngine
 			}
 			clone.transform.position = position;
 			clone.transform.rotation = rotation;
-			Engine.Awake(new List<object>(map.Values));
+			Engine.Awake(map.Values);
 			return clone;
 		}
 
