@@ -207,7 +207,7 @@ public class Player : Person
 		int floorTotalInt = Mathf.RoundToInt(floorTotal);
 		// Snaps to the target once within one step of it, so a large step cannot overshoot and
 		// miss the snap.
-		if (floorTotalInt == m_targetFloor && Mathf.Abs(floorTotal - floorTotalInt) < 1f * deltaMicroFloor)
+		if (floorTotalInt == m_targetFloor && Mathf.Abs(floorTotal - floorTotalInt) < deltaMicroFloor)
 		{
 			m_microFloor = 0f;
 			m_currentFloor = m_targetFloor;
@@ -232,7 +232,7 @@ public class Player : Person
 			if (currentR != null && !currentR.ContainsInactiveDevice())
 			{
 				Vector3 targetPos = new Vector3(transform.position.x, transform.position.y, 4f);
-				GameObject d = (GameObject)Instantiate(m_nextDevice, new Vector3(transform.position.x, transform.position.y, 4f), Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.up));
+				GameObject d = (GameObject)Instantiate(m_nextDevice, targetPos, Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.up));
 				Device dev = d.GetComponent<Device>();
 				// The copies one world width away keep the device visible across the wrap seam.
 				dev.MakeFake(-WorldData.gSingleton.m_worldGenerator.m_worldWidth);
@@ -285,7 +285,7 @@ public class Player : Person
 			m_paranoiaMeter = 0;
 			for (int i = 0; i < watchers.Count; ++i)
 			{
-				var result = watchers[i].CheckAllSus(m_suspiciousnessTokens);
+				watchers[i].CheckAllSus(m_suspiciousnessTokens);
 				m_paranoiaMeter += watchers[i].m_paranoiaValue;
 			}
 			// Average paranoia across watchers as a percentage.
@@ -322,7 +322,7 @@ public class Player : Person
 			if (m_vDir != 0)
 			{
 				// The sign of the speed plays the climb animation backwards when going down.
-				SetAnim("climb", (float)m_vDir * 4f);
+				SetAnim("climb", m_vDir * 4f);
 				m_targetRotation = 0f;
 			}
 			else if (m_currentGear != 0)

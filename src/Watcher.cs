@@ -93,7 +93,7 @@ public class Watcher : Person
 			m_wanderGear = m_maxGears;
 
 			Vector3 rel = GetRelativePositionNormalised(m_focusedToken.transform.position);
-			Vector3 localRelativeVector = rel + (Vector3)this.transform.position - m_laserEyes.transform.position;
+			Vector3 localRelativeVector = rel + transform.position - m_laserEyes.transform.position;
 
 			m_laserEyes.active = true;
 			m_laserEyes.transform.GetChild(0).gameObject.active = true;
@@ -115,7 +115,7 @@ public class Watcher : Person
 			}
 			else
 			{
-				m_newHInput = Mathf.RoundToInt(Mathf.Sign(rel.x) * (1f));
+				m_newHInput = Mathf.RoundToInt(Mathf.Sign(rel.x));
 			}
 		}
 		else
@@ -330,7 +330,7 @@ public class Watcher : Person
 			
 			// A step lands when the rounded floor is the target and the guard is within one
 			// frame's travel of it, so a step cannot overshoot and leave m_vDir set.
-			if(roundedFloor == m_targetFloor && Mathf.Abs(currentFloor - roundedFloor) < 1f * transitSpeed)
+			if(roundedFloor == m_targetFloor && Mathf.Abs(currentFloor - roundedFloor) < transitSpeed)
 			{
 				m_microFloor = 0f;
 				m_currentFloor = m_targetFloor;
@@ -373,14 +373,14 @@ public class Watcher : Person
 		{
 			if(m_vDir != 0)
 			{
-				SetAnim("climb", (m_vDir) * (4f));
+				SetAnim("climb", m_vDir * 4f);
 				m_targetRotation = 0f;
 			}
 			
 			else if(m_currentGear != 0)
 			{
-				SetAnim("run", (Mathf.Abs(m_actualVelocity)) * (m_runSpeed));
-				m_targetRotation = Mathf.Sign(m_currentGear)*(-90f);
+				SetAnim("run", Mathf.Abs(m_actualVelocity) * m_runSpeed);
+				m_targetRotation = Mathf.Sign(m_currentGear)*-90f;
 			}
 			
 			else
