@@ -341,9 +341,9 @@ public class Watcher : Person
 			}
 		}
 	
-		float gearMultiplier = m_currentGear * m_moveSpeed;
+		float velocity = m_currentGear * m_moveSpeed;
 		
-		m_actualVelocity = Mathf.MoveTowards(m_actualVelocity, gearMultiplier, m_acceleration * Time.deltaTime);
+		m_actualVelocity = Mathf.MoveTowards(m_actualVelocity, velocity, m_acceleration * Time.deltaTime);
 		
 		if(m_vDir == 0)
 		{

@@ -108,26 +108,26 @@ public class WorldGenerator : MonoBehaviour {
 					
 					// Looks half a base width left of this room. If a room is there, this room's
 					// left door also serves as that room's right door.
-					Room possibleRight = GetRoomAt(spawnPoint - (m_roomBaseWidth*0.5f), roomHeight);
+					Room leftRoom = GetRoomAt(spawnPoint - (m_roomBaseWidth*0.5f), roomHeight);
 					
-					if(possibleRight != null)
+					if(leftRoom != null)
 					{
 						Door newDoor = curRoom.CreateLeftDoor(m_doorPrefabs[Random.Range(0, m_doorPrefabs.Count)]);
 						newDoor.MakeFake(m_worldWidth);
 						newDoor.MakeFake(-m_worldWidth);
 						
-						possibleRight.SetRightDoor(newDoor);
+						leftRoom.SetRightDoor(newDoor);
 						
 					}
 					
 					// The last room on a floor joins the first one with a door, closing the wrap.
 					if(j == numberOfRoomsInThisFloor - 1)
 					{
-						Room last = GetRoomAt(m_worldLeft + (m_roomBaseWidth * 0.5f), roomHeight );
+						Room first = GetRoomAt(m_worldLeft + (m_roomBaseWidth * 0.5f), roomHeight );
 						
-						if(last != null)
+						if(first != null)
 						{
-							Door newDoor = last.CreateLeftDoor(m_doorPrefabs[Random.Range(0, m_doorPrefabs.Count)]);
+							Door newDoor = first.CreateLeftDoor(m_doorPrefabs[Random.Range(0, m_doorPrefabs.Count)]);
 							newDoor.MakeFake(m_worldWidth);
 							newDoor.MakeFake(-m_worldWidth);
 							curRoom.SetRightDoor(newDoor);
