@@ -45,7 +45,7 @@ public class GameTests
 		Scenes.Set(guard, "m_microFloor", 0f);
 		Scenes.Set(guard, "m_rotation", lookRight ? -90f : 90f);
 		Scenes.Set(guard, "m_targetRotation", lookRight ? -90f : 90f);
-		guard.transform.position = new Vector3(x, floor * 4f, 3.5f);
+		guard.transform.position = new Vector3(x, floor * WorldData.gSingleton.m_floorHeight, 3.5f);
 	}
 
 	static SuspiciousnessToken[] Tokens() { return UnityEngine.Object.FindObjectsOfType<SuspiciousnessToken>(); }
